@@ -1,0 +1,7 @@
+namespace PEMCSCGuiWPF.Properties {
+    internal sealed partial class Settings {
+        
+        public Settings() {
+        }
+    }
+}
