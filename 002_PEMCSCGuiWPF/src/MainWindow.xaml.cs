@@ -97,7 +97,7 @@ namespace PEMCSCGuiWPF
             {
                 case WavelengthUnit.nanometers: comboWavelengthUnit.SelectedIndex = 0; break;
                 case WavelengthUnit.micrometers: comboWavelengthUnit.SelectedIndex = 1; break;
-                case WavelengthUnit.wavenumber: comboWavelengthUnit.SelectedIndex = 2; break;
+                case WavelengthUnit.oneOverCm: comboWavelengthUnit.SelectedIndex = 2; break;
             }
 
             switch (this.activeRetardationUnit)
@@ -317,7 +317,7 @@ namespace PEMCSCGuiWPF
                     wavelengthUpDown.Increment = 0.01M;
                     wavelengthUpDown.DecimalPlaces = 3;
                     break;
-                case WavelengthUnit.wavenumber:
+                case WavelengthUnit.oneOverCm:
                     wavelengthUpDown.Maximum = 100000;
                     wavelengthUpDown.Minimum = 333.32222259258M;
                     wavelengthUpDown.Increment = 1;
@@ -457,9 +457,9 @@ namespace PEMCSCGuiWPF
             // fraction stays constant across the scan.
             double retardFraunIncrement = scanSettings.StepIncrNm * scanSettings.RetardationFraction;
 
-            app.BeginScanAsync(startRetardFraunAtWlStart: startRetardFraunAtWlStart,
+            app.BeginScanAsync(wlNmAbs:                   startRetardFraunAtWlStart,
                                stepDelaySec:              scanSettings.StepDelaySec,
-                               retardFraunIncrement:      retardFraunIncrement,
+                               stepIncrNm:                retardFraunIncrement,
                                stepCount:                 scanSettings.StepCount);
             // Disabling comes after BeginScanAsync, so the scan starts from the values shown.
             SetEnabled(false);

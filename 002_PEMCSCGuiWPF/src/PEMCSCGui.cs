@@ -37,7 +37,7 @@ namespace PEMCSCGuiWPF
     /// </summary>
     public void UpdateSource()
     {
-      Uri source = App.Skin ==  Skin.LIGHT ? LightSource : DarkSource;
+      Uri source = App.Skin ==  Skin.Light ? LightSource : DarkSource;
       // Skips reassignment when unchanged, since setting Source reloads the dictionary.
       if (source != null && Source != source)
       {
@@ -55,7 +55,7 @@ namespace PEMCSCGuiWPF
       base.OnStartup(e);
 
       // Runs after base startup so the merged dictionaries exist before the saved skin is applied.
-      this.ChangeSkin(PEMCSCGuiWPF.Properties.Settings.Default.UseDarkSkin ? Skin.DARK : Skin.LIGHT);
+      this.ChangeSkin(PEMCSCGuiWPF.Properties.Settings.Default.UseDarkSkin ? Skin.Dark : Skin.Light);
     }
 
     public void ChangeSkin(Skin newSkin)
