@@ -64,8 +64,6 @@ namespace PEMCSCGuiWPF
             decimal initWl = Properties.Settings.Default.defaultWavelength;
             decimal initRet = Properties.Settings.Default.defaultRetSetting;
             InitializeComponent();            
-            wavelengthUpDown.Value = initWl;
-            retardationUpDown.Value = initRet;
             // Item order must match the WavelengthUnit enum, since SelectedIndex is cast straight
             // to it.
             comboWavelengthUnit.ItemsSource = new string[] { "nm", "μm", "1/cm" };
@@ -77,6 +75,10 @@ namespace PEMCSCGuiWPF
             // Runs after ItemsSource is set, so the SelectedIndex assignments below have items to
             // select.
             UpdateUnitSettings();
+            // Assigned once the saved units' limits are in place, so they are not clamped
+            // against the limits in MainWindow.xaml.
+            wavelengthUpDown.Value = initWl;
+            retardationUpDown.Value = initRet;
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
@@ -88,8 +90,8 @@ namespace PEMCSCGuiWPF
         private void UpdateUnitSettings()
         {
             // The active units are set before SelectedIndex changes. The selection handlers
-            // convert from the active unit, so the saved value converts to itself and is not
-            // rescaled.
+            // convert from the active unit, so the value shown converts to itself and is not
+            // rescaled. The constructor assigns the saved values after this.
             activeWavelengthUnit = Properties.Settings.Default.activeWavelengthUnit;
             activeRetardationUnit = Properties.Settings.Default.activeRetardationUnit;
 
