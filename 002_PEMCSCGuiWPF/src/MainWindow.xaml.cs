@@ -233,6 +233,7 @@ namespace PEMCSCGuiWPF
 
             //Need to do this after guiInitialized is true - they use GUI controls to calculate end wavelength, so we're only
             //able to do it after the controls are initialized
+            UpdateScanSettings();
             scanSettingsToControls();
             // Reads the values back so the start wavelength and retardation match the unit
             // conversions done at startup.
