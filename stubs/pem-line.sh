@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
-# Starts a virtual serial line at the path LINK and runs it until stopped: socat joins a pty to the
-# PEM controller stand-in (arguments --freq HZ and --cal LOWER,UPPER go to it), or to COMMAND.
+# Stand-in for the serial cable to the PEM controller. Starts a virtual serial line at the path
+# LINK and runs it until stopped: socat joins a pty to the PEM controller stand-in (arguments
+# --freq HZ and --cal LOWER,UPPER go to it), or to COMMAND.
 # The process that opens LINK needs LD_PRELOAD set to the pty shim that this builds.
 # Usage: stubs/pem-line.sh LINK [--freq HZ] [--cal LOWER,UPPER] | stubs/pem-line.sh LINK -- COMMAND...
 set -e
