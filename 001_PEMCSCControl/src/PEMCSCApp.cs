@@ -275,17 +275,20 @@ namespace PEMCSCControl
         }
 
         /// <summary>
-        /// Clears the stepper so a later cancel has no effect once the scan is over.
+        /// Clears the stepper, unless a later scan has replaced it, so a later cancel has no
+        /// effect once the scan is over.
         /// </summary>
         private void BgWorker_RunWorkerCompleted( object sender, RunWorkerCompletedEventArgs e )
         {
-            pemStepper = null;
+            if( e.Error == null && e.Result == pemStepper )
+                pemStepper = null;
             ScanCompleted?.Invoke( this, EventArgs.Empty );
         }
 
         private void BgWorker_DoWork( object sender, DoWorkEventArgs e )
         {
-            pemStepper.RunPemSteps();
+            e.Result = e.Argument;
+            ((PemStepper)e.Argument).RunPemSteps();
         }
 
         public void CancelAsyncScan()

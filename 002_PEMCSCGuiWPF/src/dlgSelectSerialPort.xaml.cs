@@ -23,11 +23,13 @@ namespace PEMCSCGuiWPF
       // Only ports that appear both in the port name list and in WMI are offered, so each entry
       // has a description.
       using (var searcher = new ManagementObjectSearcher("SELECT * FROM WIN32_SerialPort"))
+      using (var results = searcher.Get())
       {
         var pnp = SerialPort.GetPortNames();
-        var devices = searcher.Get().Cast<ManagementBaseObject>().ToList();
+        var devices = results.Cast<ManagementBaseObject>().ToList();
         // Inner join on name: a port without a matching WMI DeviceID is dropped.
         var ports = pnp.Join(devices, n => n, p => p["DeviceID"].ToString(), (n, p) => new { portName = n, portDesc = (string)p["Caption"] }).ToList();
+        devices.ForEach(d => d.Dispose());
         int i = 0;
         // Stays -1 if the current port is absent, leaving the combo box with no selection.
         int name_i = -1;
