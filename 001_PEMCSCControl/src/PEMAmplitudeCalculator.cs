@@ -68,26 +68,26 @@ namespace PEMCSCControl
 
     }
 
-    public static double getRetardationFractionOfWavelength( double retardatationVal, RetardationUnit fromUnit )
+    public static double getRetardationFractionOfWavelength( double retardationVal, RetardationUnit fromUnit )
     {
       switch( fromUnit )
       {
-        case RetardationUnit.wlFraction: return retardatationVal;
+        case RetardationUnit.wlFraction: return retardationVal;
         // One full wave equals 2π radians or 360 degrees, so π radians and 180 degrees both give
         // 0.5.
-        case RetardationUnit.radians: return retardatationVal / ( 2 * Math.PI );
-        case RetardationUnit.degrees: return retardatationVal / 360;
+        case RetardationUnit.radians: return retardationVal / ( 2 * Math.PI );
+        case RetardationUnit.degrees: return retardationVal / 360;
         default: return 0;
       }
     }
 
-    public static double RetardationFractionToUnit( double retardatationFraction, RetardationUnit toUnit )
+    public static double RetardationFractionToUnit( double retardationFraction, RetardationUnit toUnit )
     {
       switch( toUnit )
       {
-        case RetardationUnit.wlFraction: return retardatationFraction;
-        case RetardationUnit.radians: return retardatationFraction * 2 * Math.PI;
-        case RetardationUnit.degrees: return retardatationFraction * 360;
+        case RetardationUnit.wlFraction: return retardationFraction;
+        case RetardationUnit.radians: return retardationFraction * 2 * Math.PI;
+        case RetardationUnit.degrees: return retardationFraction * 360;
         default: return 0;
       }
     }

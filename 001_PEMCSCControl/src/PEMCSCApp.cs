@@ -248,9 +248,9 @@ namespace PEMCSCControl
         /// Returns at once; the scan runs on a background worker and ends with ScanCompleted. Only
         /// one stepper is tracked, so a second scan replaces the reference used by CancelAsyncScan.
         /// </summary>
-        public async void BeginScanAsync(double wlNmAbs, double stepDelaySec, double stepIncrNm, int stepCount)
+        public async void BeginScanAsync(double startRetardNm, double stepDelaySec, double stepIncrNm, int stepCount)
         {
-            var steps = PemStepper.GenerateSteps( wlNmAbs, stepIncrNm, stepCount );
+            var steps = PemStepper.GenerateSteps( startRetardNm, stepIncrNm, stepCount );
 
             pemStepper = new PemStepper( this, stepDelaySec, steps );
             pemStepper.StepCompleted += PemStepper_StepCompleted;

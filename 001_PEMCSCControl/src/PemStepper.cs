@@ -32,11 +32,11 @@ namespace PEMCSCControl
     /// Produces stepCount + 1 values including the start: start 500, increment 10, count 3 gives
     /// 500, 510, 520, 530.
     /// </summary>
-    public static double[] GenerateSteps( double wlNmAbs, double stepIncrNm, int stepCount )
+    public static double[] GenerateSteps( double startRetardNm, double stepIncrNm, int stepCount )
     {
       var steps = new List<double>();
 
-      var currentStep = wlNmAbs;
+      var currentStep = startRetardNm;
       for( var i = 0; i <= stepCount; i++ )
       {
         steps.Add( currentStep );

@@ -455,14 +455,14 @@ namespace PEMCSCGuiWPF
             }
             // Retardation in nm = wavelength × fraction; for example 633 nm × 0.5 = 316.5 nm at
             // the scan start.
-            double startRetardFraunAtWlStart = scanSettings.StartWavelength * scanSettings.RetardationFraction;
+            double startRetardNmAtWlStart = scanSettings.StartWavelength * scanSettings.RetardationFraction;
             // Each step adds increment × fraction; for example 20 nm × 0.5 = 10 nm, so the
             // fraction stays constant across the scan.
-            double retardFraunIncrement = scanSettings.StepIncrNm * scanSettings.RetardationFraction;
+            double retardNmIncrement = scanSettings.StepIncrNm * scanSettings.RetardationFraction;
 
-            app.BeginScanAsync(wlNmAbs:                   startRetardFraunAtWlStart,
+            app.BeginScanAsync(startRetardNm:             startRetardNmAtWlStart,
                                stepDelaySec:              scanSettings.StepDelaySec,
-                               stepIncrNm:                retardFraunIncrement,
+                               stepIncrNm:                retardNmIncrement,
                                stepCount:                 scanSettings.StepCount);
             // Disabling comes after BeginScanAsync, so the scan starts from the values shown.
             SetEnabled(false);

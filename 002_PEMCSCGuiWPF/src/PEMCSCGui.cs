@@ -64,9 +64,9 @@ namespace PEMCSCGuiWPF
 
       foreach (var dictionary in Resources.MergedDictionaries)
       {
-        if (dictionary is SkinResourceDictionary skinReceptor)
+        if (dictionary is SkinResourceDictionary skinDictionary)
         {
-          skinReceptor.UpdateSource();
+          skinDictionary.UpdateSource();
         }
         else
         {
