@@ -47,7 +47,7 @@ namespace PEMCSCControl
       // every exit path.
       System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo( "en-US" );
 
-      var cmd = string.Format( CultureInfo.InvariantCulture, ":MOD:FREQ?" );
+      var cmd = ":MOD:FREQ?";
       var rxMsg = WriteSerialCmdReturnResponse( cmd );
 
       if( rxMsg != "" )
@@ -80,7 +80,7 @@ namespace PEMCSCControl
     {
       // One decimal place is sent, so 550.26 nm goes out as "550.3".
       var cmd = string.Format( CultureInfo.InvariantCulture, ":MOD:AMP {0:F1}", amplitude );
-      var rxMsg = WriteSerialCmdReturnResponse( cmd );
+      WriteSerialCmdReturnResponse( cmd );
     }
 
     bool CheckInitialized()
@@ -111,7 +111,6 @@ namespace PEMCSCControl
 
       MessageReceived?.Invoke( this, new MessageEventArgs() { Msg = string.Format( "=> {0}", cmd ) } );
 
-      var timeout = false;
       // try to write the command
             try
             {
@@ -126,7 +125,7 @@ namespace PEMCSCControl
       System.Threading.Thread.Sleep( 1000 );
 
       //// try to get response
-      var rxMsg = TryGetResponse( timeout );
+      var rxMsg = TryGetResponse( false );
       // A first timeout is retried once, and only the second timeout raises the "Serial timeout"
       // message.
       if( rxMsg != "" )
@@ -298,14 +297,14 @@ namespace PEMCSCControl
 
         public void Set1fReference()
         {
-            var cmd = String.Format( CultureInfo.InvariantCulture, ":DET:HARMT 1" );
-            var rxMsg = WriteSerialCmdReturnResponse( cmd );
+            var cmd = ":DET:HARMT 1";
+            WriteSerialCmdReturnResponse( cmd );
         }
 
         public void Set2fReference()
         {
-            var cmd = String.Format( CultureInfo.InvariantCulture, ":DET:HARMT 2" );
-            var rxMsg = WriteSerialCmdReturnResponse( cmd );
+            var cmd = ":DET:HARMT 2";
+            WriteSerialCmdReturnResponse( cmd );
         }
 
         public event EventHandler ScanCompleted;
